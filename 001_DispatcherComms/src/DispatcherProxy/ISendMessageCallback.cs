@@ -1,0 +1,7 @@
+namespace DispatcherComms.DispatcherProxy
+{
+    public interface ISendMessageCallback
+    {
+        void MessageFailed();
+    }
+}

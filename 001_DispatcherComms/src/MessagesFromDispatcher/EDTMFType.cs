@@ -1,0 +1,9 @@
+namespace DispatcherComms.MessagesFromDispatcher
+{
+    public enum EDTMFType
+    {
+        None,
+        DispatchTone,
+        EmergencyTone
+    }
+}

@@ -1,0 +1,10 @@
+namespace DispatcherComms.MessagesFromDispatcher
+{
+    public enum ESignalIndication
+    {
+        Stop,
+        Proceed,
+        Fleet,
+        FlagBy
+    }
+}

@@ -1,0 +1,12 @@
+namespace DispatcherComms.MessagesFromDispatcher
+{
+    public enum ESwitchState
+    {
+        Normal,
+        Reversed,
+        Locked,
+        Unlocked,
+        InterlockError,
+        NoError
+    }
+}

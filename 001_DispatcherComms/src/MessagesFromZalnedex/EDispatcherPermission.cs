@@ -1,0 +1,10 @@
+namespace DispatcherComms.MessagesFromZalnedex
+{
+    public enum EDispatcherPermission
+    {
+        NoChange,
+        Granted,
+        Rescinded,
+        Observer
+    }
+}

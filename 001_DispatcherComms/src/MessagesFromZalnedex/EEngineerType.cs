@@ -1,0 +1,9 @@
+namespace DispatcherComms.MessagesFromZalnedex
+{
+    public enum EEngineerType
+    {
+        None,
+        Player,
+        AI
+    }
+}

@@ -76,6 +76,11 @@ namespace DispatcherComms.Run8Proxy
         private CommandQueue mCommandQueue = null;
 
         /// <summary>
+        /// Set by Stop to end the monitoring loop
+        /// </summary>
+        private volatile bool mStopped = false;
+
+        /// <summary>
         /// Initializes a new instance of the Run8Proxy class 
         /// </summary>
         private Run8Proxy()
@@ -203,7 +208,8 @@ namespace DispatcherComms.Run8Proxy
         /// </summary>
         public void Stop()
         {
-
+            this.mStopped = true;
+            this.Close();
         }
 
         /// <summary>
@@ -218,6 +224,9 @@ namespace DispatcherComms.Run8Proxy
                 // with Close calls made from other threads, such as MessageFailed.
                 lock (this.mSemaphore)
                 {
+                    if (this.mStopped)
+                        return;
+
                     // OpenConnection takes mSemaphore again. That is allowed because a C# lock is
                     // re-entrant on the thread that already holds it.
                     if (this.mZalnedex == null)

@@ -56,30 +56,6 @@ namespace Tests
             }
         }
 
-        /// <summary>Collects what the simulator receives until pDone holds.</summary>
-        private static IncomingDispatcherData Collect(Func<IncomingDispatcherData, bool> pDone)
-        {
-            IncomingDispatcherData all = new IncomingDispatcherData();
-            Assert.True(Wcf.WaitFor(() =>
-            {
-                IncomingDispatcherData d = Wcf.Sim.GetIncomingDispatcherData();
-                if (d != null)
-                {
-                    all.SwitchChangeRequests = d.SwitchChangeRequests ?? all.SwitchChangeRequests;
-                    all.SignalChangeRequests = d.SignalChangeRequests ?? all.SignalChangeRequests;
-                    all.RadioMessages = d.RadioMessages ?? all.RadioMessages;
-                    all.TransportSwitchIndex = d.TransportSwitchIndex ?? all.TransportSwitchIndex;
-                    all.TransportBlockData = d.TransportBlockData ?? all.TransportBlockData;
-                    all.StopAITrainList = d.StopAITrainList ?? all.StopAITrainList;
-                    all.HoldAITrainList = d.HoldAITrainList ?? all.HoldAITrainList;
-                    all.RelinquishAITrainList = d.RelinquishAITrainList ?? all.RelinquishAITrainList;
-                    all.AIRecrewTrainList = d.AIRecrewTrainList ?? all.AIRecrewTrainList;
-                }
-                return pDone(all);
-            }));
-            return all;
-        }
-
         [Fact]
         public void DispatcherRequestsReachTheSimulator()
         {
@@ -97,7 +73,7 @@ namespace Tests
                 Assert.True(proxy.OccupiedBlocksForTheSim(2, new List<int> { 3, 5 }));
                 Assert.True(proxy.SendRadioText(4, "Hello"));
 
-                IncomingDispatcherData data = Collect(d => d.RadioMessages != null);
+                IncomingDispatcherData data = Wcf.Collect(d => d.RadioMessages != null);
                 Assert.Equal(new[] { "2 7 Reversed" }, data.SwitchChangeRequests.ConvertAll(x => x.Route + " " + x.SwitchID + " " + x.SwitchState));
                 Assert.Equal(new[] { "2 9 Proceed" }, data.SignalChangeRequests.ConvertAll(x => x.Route + " " + x.SignalID + " " + x.SignalIndication));
                 Assert.Equal(new[] { "4 Hello" }, data.RadioMessages.ConvertAll(x => x.Channel + " " + x.Text));
@@ -192,7 +168,7 @@ namespace Tests
                 Assert.True(proxy.ThrowSwitch(1, 2, ESwitchState.Normal));
                 Assert.True(proxy.ChangeSignal(1, 3, ESignalIndication.Stop));
                 Assert.True(proxy.SendRadioText(1, "Observer"));
-                IncomingDispatcherData data = Collect(d => d.RadioMessages != null);
+                IncomingDispatcherData data = Wcf.Collect(d => d.RadioMessages != null);
                 Assert.Null(data.SwitchChangeRequests);
                 Assert.Null(data.SignalChangeRequests);
 
@@ -200,7 +176,7 @@ namespace Tests
                 Wcf.Sim.ChangeDispatchPermission(EDispatcherPermission.Granted, false);
                 Assert.True(proxy.ThrowSwitch(1, 2, ESwitchState.Normal));
                 Assert.True(proxy.ChangeSignal(1, 3, ESignalIndication.Stop));
-                data = Collect(d => d.SwitchChangeRequests != null && d.SignalChangeRequests != null);
+                data = Wcf.Collect(d => d.SwitchChangeRequests != null && d.SignalChangeRequests != null);
             }
             finally
             {
@@ -242,14 +218,13 @@ namespace Tests
             proxy.Connected += (s, e) => connected++;
             try
             {
-                Wcf.SimPort = Wcf.FreePort();
-                Wcf.Sim.SetPort(Wcf.SimPort);
+                Wcf.Host();
                 proxy.SetRun8Port(Wcf.SimPort);
                 Assert.True(Wcf.WaitFor(() => connected == 1));
                 proxy.SetRun8IPAddress("127.0.0.1");
                 Assert.True(Wcf.WaitFor(() => connected == 2));
                 Assert.True(proxy.SendRadioText(3, "Moved"));
-                Assert.Equal("3 Moved", Collect(d => d.RadioMessages != null).RadioMessages.ConvertAll(x => x.Channel + " " + x.Text)[0]);
+                Assert.Equal("3 Moved", Wcf.Collect(d => d.RadioMessages != null).RadioMessages.ConvertAll(x => x.Channel + " " + x.Text)[0]);
             }
             finally
             {

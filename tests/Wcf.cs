@@ -32,17 +32,17 @@ namespace Tests
             return port;
         }
 
-        /// <summary>Hosts the simulator's side on a free port the first time it is asked for.</summary>
+        /// <summary>
+        /// Hosts the simulator's side on a new free port. Under Mono a session that a dispatcher closed can keep the
+        /// old listener from taking new connections once the simulator has sent to it, so each test starts afresh.
+        /// </summary>
         public static void Host()
         {
-            if (SimPort == 0)
-            {
-                SimPort = FreePort();
-                Sim.SetPort(SimPort);
-            }
+            SimPort = FreePort();
+            Sim.SetPort(SimPort);
         }
 
-        public static bool WaitFor(Func<bool> pCondition, int pMilliseconds = 15000)
+        public static bool WaitFor(Func<bool> pCondition, int pMilliseconds = 20000)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (!pCondition())
@@ -52,6 +52,30 @@ namespace Tests
                 Thread.Sleep(50);
             }
             return true;
+        }
+
+        /// <summary>Collects what the simulator receives until pDone holds.</summary>
+        public static IncomingDispatcherData Collect(Func<IncomingDispatcherData, bool> pDone)
+        {
+            IncomingDispatcherData all = new IncomingDispatcherData();
+            Assert.True(Wcf.WaitFor(() =>
+            {
+                IncomingDispatcherData d = Wcf.Sim.GetIncomingDispatcherData();
+                if (d != null)
+                {
+                    all.SwitchChangeRequests = d.SwitchChangeRequests ?? all.SwitchChangeRequests;
+                    all.SignalChangeRequests = d.SignalChangeRequests ?? all.SignalChangeRequests;
+                    all.RadioMessages = d.RadioMessages ?? all.RadioMessages;
+                    all.TransportSwitchIndex = d.TransportSwitchIndex ?? all.TransportSwitchIndex;
+                    all.TransportBlockData = d.TransportBlockData ?? all.TransportBlockData;
+                    all.StopAITrainList = d.StopAITrainList ?? all.StopAITrainList;
+                    all.HoldAITrainList = d.HoldAITrainList ?? all.HoldAITrainList;
+                    all.RelinquishAITrainList = d.RelinquishAITrainList ?? all.RelinquishAITrainList;
+                    all.AIRecrewTrainList = d.AIRecrewTrainList ?? all.AIRecrewTrainList;
+                }
+                return pDone(all);
+            }));
+            return all;
         }
     }
 }

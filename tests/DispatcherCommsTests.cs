@@ -176,7 +176,7 @@ namespace Tests
                 Wcf.Sim.ChangeDispatchPermission(EDispatcherPermission.Granted, false);
                 Assert.True(proxy.ThrowSwitch(1, 2, ESwitchState.Normal));
                 Assert.True(proxy.ChangeSignal(1, 3, ESignalIndication.Stop));
-                data = Wcf.Collect(d => d.SwitchChangeRequests != null && d.SignalChangeRequests != null);
+                Wcf.Collect(d => d.SwitchChangeRequests != null && d.SignalChangeRequests != null);
             }
             finally
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Net.Sockets;
@@ -81,7 +82,7 @@ namespace Tests
                 IncomingDispatcherData data = Wcf.Collect(d => d.SwitchChangeRequests != null);
                 Assert.Equal(new[] { "1 7 Reversed" }, data.SwitchChangeRequests.Select(x => x.Route + " " + x.SwitchID + " " + x.SwitchState));
 
-                Wcf.Sim.SendOccupiedBlocks(1, new System.Collections.Generic.List<int> { 3, 5 }, new System.Collections.Generic.List<int> { 8 });
+                Wcf.Sim.SendOccupiedBlocks(1, new List<int> { 3, 5 }, new List<int> { 8 });
                 Expect("OccupiedBlocks" + VM + "1" + VM + "3" + SVM + "5" + VM + "8");
 
                 Send("ThrowSwitch" + VM + "1" + VM + "x" + VM + "Reversed" + AM + "ChangeSignal" + VM + "1" + VM + "9" + VM + "Proceed" + AM);

@@ -211,6 +211,28 @@ namespace Tests
         }
 
         [Fact]
+        public void ReconnectsAfterTheSimulatorClosesAndListensAgain()
+        {
+            Run8Proxy proxy = Connect(EDispatcherPermission.Granted);
+            int connected = 0, disconnected = 0;
+            proxy.Connected += (s, e) => connected++;
+            proxy.Disconnected += (s, e) => disconnected++;
+            try
+            {
+                Wcf.Sim.Close();
+                Assert.True(Wcf.WaitFor(() => disconnected > 0));
+                Wcf.Sim.SetPort(Wcf.SimPort);
+                Assert.True(Wcf.WaitFor(() => connected == 1));
+                Assert.True(proxy.SendRadioText(3, "Back"));
+                Assert.Equal("3 Back", Wcf.Collect(d => d.RadioMessages != null).RadioMessages.ConvertAll(x => x.Channel + " " + x.Text)[0]);
+            }
+            finally
+            {
+                proxy.Stop();
+            }
+        }
+
+        [Fact]
         public void ReconnectsWhereTheSimulatorNowListens()
         {
             Run8Proxy proxy = Connect(EDispatcherPermission.Granted);

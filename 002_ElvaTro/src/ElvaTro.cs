@@ -45,7 +45,7 @@ namespace ElvaTro
             Controls.Add(tmcadStatus);
 
             Run8Proxy run8 = Run8Proxy.Instance;
-            run8.Connected += (s, e) => OnUIThread(() => run8Status.Text = "Simulator: connected to " + run8Address + ":" + run8Port);
+            run8.Connected += (s, e) => OnUIThread(() => run8Status.Text = "Simulator: connected");
             run8.Disconnected += (s, e) => OnUIThread(() => run8Status.Text = "Simulator: not connected");
             run8.DispatcherPermission += (s, e) => SendToTmcad("DispatcherPermission", e.Permission, e.AIPermission);
             run8.OccupiedBlocks += (s, e) => SendToTmcad("OccupiedBlocks", e.Route, e.OccupiedBlocks, e.OpenManualSwitchBlocks);

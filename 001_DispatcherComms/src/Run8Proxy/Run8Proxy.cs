@@ -11,6 +11,7 @@ namespace DispatcherComms.Run8Proxy
 {
     using System;
     using System.Collections.Generic;
+    using System.IO;
     using System.ServiceModel;
     using System.Text;
     using System.Threading;
@@ -265,6 +266,12 @@ namespace DispatcherComms.Run8Proxy
                             // Covers faulted channels and timeouts. In every case the result is
                             // mZalnedex == null, so the next pass reconnects.
                             this.Close();                            
+                        }
+                        catch (IOException)
+                        {
+                            // Under Mono a ping on a channel whose other end has closed throws
+                            // this instead of a CommunicationException.
+                            this.Close();
                         }
                     }
                 }

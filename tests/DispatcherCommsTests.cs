@@ -1,9 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using DispatcherComms.DispatcherProxy;
 using DispatcherComms.MessagesFromDispatcher;
 using DispatcherComms.MessagesFromZalnedex;
 using DispatcherComms.Run8Proxy;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Core;
 using Xunit;
 
 namespace Tests
@@ -221,6 +226,17 @@ namespace Tests
             {
                 Wcf.Sim.Close();
                 Assert.True(Wcf.WaitFor(() => disconnected > 0));
+
+                // A port that is taken is logged as an error.
+                MemoryAppender log = new MemoryAppender();
+                BasicConfigurator.Configure(log);
+                TcpListener taken = new TcpListener(IPAddress.Any, 0);
+                taken.Start();
+                int port = ((IPEndPoint)taken.LocalEndpoint).Port;
+                Wcf.Sim.SetPort(port);
+                taken.Stop();
+                Assert.Contains(log.GetEvents(), e => e.Level == Level.Error && e.RenderedMessage.Contains(port.ToString()));
+
                 Wcf.Sim.SetPort(Wcf.SimPort);
                 Assert.True(Wcf.WaitFor(() => connected == 1));
                 Assert.True(proxy.SendRadioText(3, "Back"));

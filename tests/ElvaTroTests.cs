@@ -89,10 +89,24 @@ namespace Tests
                 data = Wcf.Collect(d => d.SignalChangeRequests != null);
                 Assert.Null(data.SwitchChangeRequests);
                 Assert.Equal(new[] { "1 9 Proceed" }, data.SignalChangeRequests.Select(x => x.Route + " " + x.SignalID + " " + x.SignalIndication));
+
+                // A character whose bytes come in two reads.
+                byte[] radio = Encoding.UTF8.GetBytes("SendRadioText" + VM + "2" + VM + "Grüße" + AM);
+                int cut = Array.IndexOf(radio, (byte)0xBC);
+                mTmcad.Write(radio, 0, cut);
+                System.Threading.Thread.Sleep(500);
+                mTmcad.Write(radio, cut, radio.Length - cut);
+                data = Wcf.Collect(d => d.RadioMessages != null);
+                Assert.Equal(new[] { "2 Grüße" }, data.RadioMessages.Select(x => x.Channel + " " + x.Text));
+
+                // TMCAD closing the connection ends ElvaTro.
+                mTmcad.Close();
+                Assert.True(elvaTro.WaitForExit(10000));
             }
             finally
             {
-                elvaTro.Kill();
+                if (!elvaTro.HasExited)
+                    elvaTro.Kill();
             }
         }
     }

@@ -19,9 +19,6 @@ namespace ElvaTro
 
             Application.EnableVisualStyles();
             Application.Run(new ElvaTro(tmcadPort, args.Length > 1 ? args[1] : "localhost", run8Port));
-
-            // TMCADComm's threads are foreground threads and would keep the process alive.
-            Environment.Exit(0);
             return 0;
         }
     }

@@ -20,6 +20,8 @@ namespace ElvaTro
         private string VM = (char)253 + "";
         private string SVM = (char)252 + "";
         private bool commOpen = false;
+        // Keeps the bytes of a character that a read cut apart until the next read brings the rest.
+        private readonly Decoder decoder = Encoding.UTF8.GetDecoder();
 
         public TMCADComm(ElvaTro comm, int port)
         {
@@ -30,10 +32,10 @@ namespace ElvaTro
 
         private void restartHandshake()
         {
-            Thread handshake = new Thread(new ThreadStart(SetCommDebugger));
+            Thread handshake = new Thread(new ThreadStart(SetCommDebugger)) { IsBackground = true };
             handshake.Start();
 
-            Thread listener = new Thread(new ThreadStart(ConnectionListener));
+            Thread listener = new Thread(new ThreadStart(ConnectionListener)) { IsBackground = true };
             listener.Start();
         }
 
@@ -47,6 +49,14 @@ namespace ElvaTro
             clientSocket = serverSocket.AcceptTcpClient();
 
             String username = ReadSocket();
+            if (username.Length == 0)
+            {
+                // The read failed or TMCAD closed the connection: the handshake ends here, as ShutdownComms would.
+                clientSocket.Close();
+                serverSocket.Stop();
+                shutdownApplication();
+                return;
+            }
             commDebugger.ShowMessageToZalnedex("** TMCAD Handshake >> " + username);
 
             //immediately response without checking username
@@ -56,7 +66,7 @@ namespace ElvaTro
             commDebugger.ChangeTmcadCommStatus(true);
             refreshHeartbeat();
 
-            Thread receive = new Thread(new ThreadStart(ReceiveTMCADData));
+            Thread receive = new Thread(new ThreadStart(ReceiveTMCADData)) { IsBackground = true };
             receive.Start();
         }
 
@@ -92,10 +102,11 @@ namespace ElvaTro
         {
             if (commOpen == false) return;
 
+            // Cleared first, so that the receive thread's failing read does not shut down a second time.
+            commOpen = false;
             clientSocket.Close();           
             serverSocket.Stop();
 
-            commOpen = false;
             commDebugger.ChangeTmcadCommStatus(false);
 
             shutdownApplication();
@@ -153,8 +164,15 @@ namespace ElvaTro
 
                 byte[] readerBytes = new byte[10025];
                 int counter = clientStream.Read(readerBytes, 0, readerBytes.Length);
+                if (counter == 0)
+                {
+                    // TMCAD closed the connection.
+                    ShutdownComms();
+                    return "";
+                }
 
-                return Encoding.UTF8.GetString(readerBytes, 0, counter);
+                char[] chars = new char[readerBytes.Length];
+                return new String(chars, 0, decoder.GetChars(readerBytes, 0, counter, chars, 0));
             }
             catch (Exception)
             {

@@ -24,6 +24,8 @@ namespace Run8StandIn
                 return 1;
             }
 
+            // Shows what DispatcherProxy logs, such as a port it could not listen on.
+            log4net.Config.BasicConfigurator.Configure();
             DispatcherProxy simulator = DispatcherProxy.Instance;
             simulator.SetPort(port);
             Console.WriteLine("Simulator stand-in listening on port " + port);

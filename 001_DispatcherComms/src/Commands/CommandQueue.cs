@@ -41,6 +41,8 @@ namespace DispatcherComms.Commands
         internal void Stop()
         {
             mStopped = true;
+            // Wakes a worker that waits on an empty queue, so it ends and lets go of this for the next Start.
+            lock (mQueue) { Monitor.Pulse(mQueue); }
         }
 
         /// <summary>
@@ -62,10 +64,12 @@ namespace DispatcherComms.Commands
                 {
                     if (mQueue.Count == 0)
                     {
-                        Monitor.Wait(mQueue);
+                        if (!mStopped)
+                            Monitor.Wait(mQueue);
 
+                        // Empty when Stop woke the worker: there is no command to run.
                         lock (mQueue)
-                        { return mQueue.Dequeue(); }
+                        { return mQueue.Count == 0 ? null : mQueue.Dequeue(); }
                     }
                     else
                     {
@@ -91,7 +95,8 @@ namespace DispatcherComms.Commands
                     ICommand ev = GetNextCommand();
                     try
                     {
-                        ev.Execute();
+                        if (ev != null)
+                            ev.Execute();
                     }
                     catch (Exception)
                     {

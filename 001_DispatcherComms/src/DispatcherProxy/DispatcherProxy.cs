@@ -113,8 +113,10 @@ namespace DispatcherComms.DispatcherProxy
                 mHost.AddServiceEndpoint(typeof(IWCFZalnedex), netTCPBinding, "net.tcp://localhost:" + mPort + "/Zalnedex");
                 mHost.Open();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                // Nothing listens now, so no dispatcher can connect until SetPort succeeds.
+                log.Error("Could not open the dispatcher service on port " + mPort, e);
             }
         }
 

@@ -263,9 +263,14 @@ namespace DispatcherComms.Run8Proxy
                         }
                         catch (CommunicationException)
                         {
-                            // Covers faulted channels and timeouts. In every case the result is
+                            // Covers faulted channels. In every case the result is
                             // mZalnedex == null, so the next pass reconnects.
                             this.Close();                            
+                        }
+                        catch (TimeoutException)
+                        {
+                            // A ping that outlasts the send timeout is not a CommunicationException.
+                            this.Close();
                         }
                         catch (IOException)
                         {

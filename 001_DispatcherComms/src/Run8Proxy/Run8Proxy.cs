@@ -454,7 +454,7 @@ namespace DispatcherComms.Run8Proxy
                 return false;
             // The channel number and text go into the command unchanged. No length or range check
             // happens on this side.
-            this.mCommandQueue.AddCommand(new RadioTextToElvaTroand() 
+            this.mCommandQueue.AddCommand(new RadioTextToZalnedexCommand() 
             {
                 Callback = this, 
                 Zalnedex = this.mZalnedex, 

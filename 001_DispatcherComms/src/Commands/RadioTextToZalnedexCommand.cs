@@ -3,7 +3,7 @@ using DispatcherComms.DispatcherProxy;
 
 namespace DispatcherComms.Commands
 {
-    internal class RadioTextToElvaTroand : ICommand
+    internal class RadioTextToZalnedexCommand : ICommand
     {
         internal IWCFZalnedex Zalnedex { get; set; }
         internal ISendMessageCallback Callback { get; set; }

@@ -35,60 +35,60 @@ namespace DispatcherComms
         /// This is signaled when the IZalnedex object gets a list of occupied detector
         /// indices from the dispatcher.
         /// </summary>
-        new event EventHandler<OccupiedBlocksEventArgs> OccupiedBlocks;
+        event EventHandler<OccupiedBlocksEventArgs> OccupiedBlocks;
 
         /// <summary>
         /// This is signaled when the IZalnedex object gets a list of reversed switches
         /// from the dispatcher.
         /// </summary>
-        new event EventHandler<SwitchEventArgs> ReversedSwitches;
+        event EventHandler<SwitchEventArgs> ReversedSwitches;
 
         /// <summary>
         /// This is signaled when the IZalnedex object gets a list of unlocked switches
         /// from the dispatcher.
         /// </summary>
-        new event EventHandler<SwitchEventArgs> UnlockedSwitches;
+        event EventHandler<SwitchEventArgs> UnlockedSwitches;
 
         /// <summary>
         /// This is signaled when the IZalnedex object gets a list of switches with interlock
         /// errors from the dispatcher.
         /// </summary>
-        new event EventHandler<SwitchEventArgs> InterlockErrorSwitches;
+        event EventHandler<SwitchEventArgs> InterlockErrorSwitches;
 
         /// <summary>
         /// This is signaled when the IZalnedex object gets a list of switches that are
         /// lined to their inside route due to ground throw bars.
         /// </summary>
-        new event EventHandler<SwitchEventArgs> OccupiedSwitches;
+        event EventHandler<SwitchEventArgs> OccupiedSwitches;
 
         /// <summary>
         /// This is signaled when the IZalnedex object gets a list of signal indications
         /// from the dispatcher.
         /// </summary>
-        new event EventHandler<SignalEventArgs> Signals;
+        event EventHandler<SignalEventArgs> Signals;
 
         /// <summary>
         /// This is signaled when the IZalnedex object gets a list of train data
         /// from the dispatcher.
         /// </summary>
-        new event EventHandler<TrainDataEventArgs> TrainData;
+        event EventHandler<TrainDataEventArgs> TrainData;
 
         /// <summary>
         /// This is signaled when the IZalnedex object gets a text message addressed to the
         /// engineer.
         /// </summary>
-        new event EventHandler<RadioTextEventArgs> RadioTextEvent;
+        event EventHandler<RadioTextEventArgs> RadioTextEvent;
 
         /// <summary>
         /// This is signaled when the IZalnedex object gets a DTMF, or voice command processed
         /// in the network.
         /// </summary>
-        new event EventHandler<DTMFEventArgs> DTMFEvent;
+        event EventHandler<DTMFEventArgs> DTMFEvent;
 
         /// <summary>
         /// This is signaled when the IZalnedex object gets a message about sim time.
         /// </summary>
-        new event EventHandler<SimulationStateEventArgs> SimulationState;
+        event EventHandler<SimulationStateEventArgs> SimulationState;
 
         /// <summary>
         /// This would set the IP address or URL that the Dispatcher desktop software

@@ -30,7 +30,7 @@ namespace DispatcherComms
         /// <param name="pOccupiedSwitches"></param>
         void SendOccupiedSwitches(int pRoute, List<int> pOccupiedSwitches);
         void SendSignals(int pRoute, List<ESignalIndication> pSignals);
-        void SendTrainData(int pTrainNetworkID, string pRailroadInitials, string pTrainSymbol, int pLocoNumber, int pTrainLengthFeet, int pAxleCount, float pHpPerTon, int pTrainWeightTons, int pBlockID, string pEngineerName, EEngineerType pType, float pTrainSpeedMph, int pTrainSpeedLimitMph, bool pHoldingForDispatcher, bool pRequishWhenStopped);
+        void SendTrainData(int pTrainNetworkID, string pRailroadInitials, string pTrainSymbol, int pLocoNumber, int pTrainLengthFeet, int pAxleCount, float pHpPerTon, int pTrainWeightTons, int pBlockID, string pEngineerName, EEngineerType pType, float pTrainSpeedMph, int pTrainSpeedLimitMph, bool pHoldingForDispatcher, bool pRelinquishWhenStopped);
         void SendRadioText(int pChannel, string pMessage);
         void SendDTMF(int pChannel, string pToneChars, string pTowerDescription, EDTMFType pDTMFType);
         void SendSimulationState(DateTime pSimulationTime, bool pIsClient);
